@@ -177,7 +177,7 @@ public class MenuCostume : IMenu
 
 				Flurry.TrackEvent("OpenMoreCoins", "MenuCostume", "Location", "Special Costume Click", "Reason");
 			}
-			else if (NMenuManager.Manager.CanSpendAmountAndPurchase(Characters.GetPriceForPrefab(charData.ObjectData)) == NMenuManager.PurchaseResult.Success)
+			else if (NMenuManager.Manager.CanSpendAmountAndPurchase(Characters.GetPriceForPrefab(charData.ObjectData)) == NMenuManager.PurchaseResult.Allowed)
 			{
 				Flurry.TrackEvent("CharacterBought", charData.Name, "Costume");
 

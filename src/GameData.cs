@@ -1,0 +1,7 @@
+/// <summary>
+/// Values the running game reads.
+/// </summary>
+public static class GameData
+{
+	public static int TripleValueLevel;
+}
