@@ -98,7 +98,7 @@ public class CostumeTests
 	{
 		MenuScene scene = TestScene.Start(("CostumeOwned1", 1));
 		scene.Run("open costumes");
-		Assert.Contains("BuyButton/ButtonLabel: EQUIP", scene.Run("tap RightArrow"));
+		Assert.Contains("BuyButton/ButtonLabel: EQUIP\n", scene.Run("tap RightArrow"));
 
 		string screen = scene.Run("tap BuyButton");
 		Assert.Contains("BuyButton/ButtonLabel: EQUIPPED", screen);
