@@ -47,8 +47,7 @@ public class MenuCostume : IMenu
 	public UISprite PadlockSprite = null;
 
 	/// <summary>
-	/// Side slots sit at x -190 and +190 (CharacterSelectDistance); the left side is written as a
-	/// literal.
+	/// Side slots sit CharacterSelectDistance to the left and right of the centre.
 	/// </summary>
 	private const float CharacterSelectHeight = -150f;
 	private const float CharacterSelectDistance = 190f;
@@ -372,7 +371,7 @@ public class MenuCostume : IMenu
 			//Let's handle sprite base on lock state
 			SetCharacterTick(skinA);
 
-			skinA.transform.localPosition = new Vector3(-190, CharacterSelectHeight, 1f);
+			skinA.transform.localPosition = new Vector3(-CharacterSelectDistance, CharacterSelectHeight, 1f);
 			skinA.transform.localScale = new Vector3(CharacterSelectSmallSize, CharacterSelectSmallSize, CharacterSelectSmallSize);
 		}
 
@@ -414,7 +413,7 @@ public class MenuCostume : IMenu
 			//Let's handle sprite base on lock state
 			SetCharacterTick(skinD);
 
-			skinD.transform.localPosition = new Vector3(left ? CharacterSelectDistance : -190, CharacterSelectHeight, 1f);
+			skinD.transform.localPosition = new Vector3(left ? CharacterSelectDistance : -CharacterSelectDistance, CharacterSelectHeight, 1f);
 			// D starts almost invisible at the side it will enter from and grows in during the
 			// slide.
 			skinD.transform.localScale = new Vector3(0.01f, 0.01f, 0.01f);
@@ -532,7 +531,7 @@ public class MenuCostume : IMenu
 					skinB.transform.localScale = new Vector3(scale, scale, scale);
 
 					//Move to left
-					float xPos = Mathf.Lerp(0.01f, -190, t);
+					float xPos = Mathf.Lerp(0.01f, -CharacterSelectDistance, t);
 					skinB.transform.localPosition = new Vector3(xPos, CharacterSelectHeight, 1f);
 				}
 
@@ -560,7 +559,7 @@ public class MenuCostume : IMenu
 				if(skinA != null)
 				{
 					float scale = Mathf.Lerp(CharacterSelectSmallSize, CharacterSelectLargeSize, t);
-					float xPos = Mathf.Lerp(-190, 0f, t);
+					float xPos = Mathf.Lerp(-CharacterSelectDistance, 0f, t);
 
 					skinA.transform.localScale = new Vector3(scale, scale, scale);
 					skinA.transform.localPosition = new Vector3(xPos, CharacterSelectHeight, -100f);
@@ -601,7 +600,7 @@ public class MenuCostume : IMenu
 			NGUITools.SetActive(skinA, false);
 
 			skinB.transform.localScale = new Vector3(CharacterSelectSmallSize, CharacterSelectSmallSize, CharacterSelectSmallSize);
-			skinB.transform.localPosition = new Vector3(-190, CharacterSelectHeight, 1);
+			skinB.transform.localPosition = new Vector3(-CharacterSelectDistance, CharacterSelectHeight, 1);
 
 			//Reset scales
 			skinC.transform.localScale = new Vector3(CharacterSelectLargeSize, CharacterSelectLargeSize, CharacterSelectLargeSize);
