@@ -42,8 +42,8 @@ public class MenuAchievements : IMenu
 
 	private void Start()
 	{
-		BackButton.GetComponent<ButtonEventHandler>().onTouchUpInside += BackButtonOnClick;
-		GameCenterButton.GetComponent<ButtonEventHandler>().onTouchUpInside += GameCenterButtonOnClick;
+		BackButton.onTouchUpInside += BackButtonOnClick;
+		GameCenterButton.onTouchUpInside += GameCenterButtonOnClick;
 
 		for(int i = 0; i < Achievements.Length; i++)
 		{

@@ -105,7 +105,7 @@ public class MenuStore : IMenu
 				}
 				else
 				{
-					Debug.LogWarning("MenuStore: PriceLabel was null for - " + ParentObject.gameObject.name);
+					Debug.LogWarning("MenuStore: PriceLabel was null for - " + ParentObject.name);
 				}
 			}
 			else
@@ -174,11 +174,11 @@ public class MenuStore : IMenu
 			if (QuantityLabel != null)
 			{
 				// Both branches fire particles at the description label, slightly in front of it.
-				NMenuManager.Manager.FireMenuParticles( DescriptionLabel.gameObject.transform.position + new Vector3(0f, 0f, -0.05f));
+				NMenuManager.Manager.FireMenuParticles( DescriptionLabel.transform.position + new Vector3(0f, 0f, -0.05f));
 			}
 			else
 			{
-				NMenuManager.Manager.FireMenuParticles(DescriptionLabel.gameObject.transform.position + new Vector3(0f, 0f, -0.05f));
+				NMenuManager.Manager.FireMenuParticles(DescriptionLabel.transform.position + new Vector3(0f, 0f, -0.05f));
 			}
 		}
 		
@@ -237,8 +237,8 @@ public class MenuStore : IMenu
 		
 		panelComponent.clipRange = newClipRange;
 		
-		BackButton.GetComponent<ButtonEventHandler>().onTouchUpInside += BackButtonOnClick;
-		MoreCoinsButton.GetComponent<ButtonEventHandler>().onTouchUpInside += MoreCoinsButtonOnClick;
+		BackButton.onTouchUpInside += BackButtonOnClick;
+		MoreCoinsButton.onTouchUpInside += MoreCoinsButtonOnClick;
 		FreeCoinsButton.onTouchUpInside += FreeCoinsButtonOnClick;
 		MoreGamesButton.onTouchUpInside += OnMoreGamesClick;
 		
@@ -321,7 +321,7 @@ public class MenuStore : IMenu
 		base.Show();
 
 		NGUITools.SetActive(ScrollPanel, true);
-		NGUITools.SetActive(DoubleCoinsProduct.ParentObject.gameObject, false);
+		NGUITools.SetActive(DoubleCoinsProduct.ParentObject, false);
 
 		ScrollTable.Reposition();
 		

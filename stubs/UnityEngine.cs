@@ -218,8 +218,6 @@ namespace UnityEngine
 			get { return activeSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); }
 		}
 
-		public GameObject gameObject { get { return this; } }
-
 		public Transform transform { get { return (Transform)Components[0]; } }
 
 		public void SetActive(bool value) { activeSelf = value; }
