@@ -77,10 +77,10 @@ public class MenuAchievements : IMenu
 		//Map achievement progress to tabs
 		for(int i=0;i < Achievements.Length; i++)
 		{
-			AchievementData.Achievement ld_Achievement = AchievementData.Achievements[i];
+			AchievementData.Achievement achievement = AchievementData.Achievements[i];
 
 			// Goal reached or passed counts as earned.
-			if(ld_Achievement.Progress >= ld_Achievement.Goal)
+			if(achievement.Progress >= achievement.Goal)
 			{
 				Achievements[i].Icon.spriteName = "achievement-icon2";
 			}
