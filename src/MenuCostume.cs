@@ -475,9 +475,7 @@ public class MenuCostume : IMenu
 	{
 		GranRunCharacters.CharacterData charData = Characters.GetCharacterDataForPrefab(skin);
 
-		UISprite unlockedSprite = charData.UnlockedSprite;
-
-		if(unlockedSprite == null)
+		if(charData.UnlockedSprite == null)
 		{
 			Debug.LogWarning("Character not carrying unlocked sprite: " + charData.Name);
 		}

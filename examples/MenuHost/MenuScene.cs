@@ -58,7 +58,7 @@ public class MenuScene
 		switch (words[0])
 		{
 		case "open":
-			IMenu menu = argument == "store" ? Store : argument == "costumes" ? Costume : argument == "achievements" ? (IMenu)Achievements : null;
+			IMenu menu = argument == "store" ? Store : argument == "costumes" ? Costume : argument == "achievements" ? Achievements : null;
 			if (menu == null)
 				return "open store|costumes|achievements\n";
 			Manager.PushMenu(menu);
